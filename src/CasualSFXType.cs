@@ -1,0 +1,8 @@
+/// <summary>
+/// Values follow declaration order from zero; inserting a member shifts later values.
+/// </summary>
+public enum CasualSFXType
+{
+    Scream,
+    Laugh
+}
